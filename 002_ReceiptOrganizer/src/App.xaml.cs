@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.Linq;
 using System.Resources;
 using System.Windows;
 using System.Windows.Controls;
@@ -241,4 +242,6 @@ namespace ReceiptOrganizer
         }
 
     }
+
+    public enum EmailType { toSummary, Receipt }
 }
