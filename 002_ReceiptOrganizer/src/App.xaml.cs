@@ -197,7 +197,7 @@ namespace ReceiptOrganizer
         public static String ContentIdentifier = @"00000000-0000-0000-0000-000000000000";
 
         /// <summary>
-        /// Access is granted if a log row of the requested kind exists, or if the app is not a
+        /// Access is granted while no log row of the requested kind exists, or if the app is not a
         /// trial.
         /// </summary>
         public static bool ValidateAccess(EmailType ET)
@@ -213,16 +213,21 @@ namespace ReceiptOrganizer
                     {
                         if(ET == EmailType.toSummary)
                         {
-                            // Count() > 0 means at least one summary has been logged as sent.
-                            IsAllowed = dc.EmailLogs.Where(a=> a.SummaryRecepient != null).Count() > 0;
+                            // Count() == 0 means no summary has been logged as sent yet.
+                            IsAllowed = dc.EmailLogs.Where(a=> a.SummaryRecepient != null).Count() == 0;
                         }
                         else
                         {
-                            IsAllowed = dc.EmailLogs.Where(a => a.ReceiptRecepient != null).Count() > 0;
+                            IsAllowed = dc.EmailLogs.Where(a => a.ReceiptRecepient != null).Count() == 0;
                         }
                     }
                     catch (Exception){}
                    
+                }
+                else
+                {
+                    // A database not created yet holds no log rows.
+                    IsAllowed = true;
                 }
             }
 

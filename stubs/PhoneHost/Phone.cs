@@ -191,7 +191,9 @@ namespace PhoneHost
 
         private static object Find(FrameworkElement scope, string name)
         {
-            return scope.FindName(name) ?? scope.Names.Values.OfType<FrameworkElement>().Select(e => Find(e, name)).FirstOrDefault(e => e != null);
+            // What a closed pop-up holds can't be reached.
+            var closed = scope.Names.Values.OfType<Popup>().Where(p => !p.IsOpen).Select(p => p.Child).OfType<FrameworkElement>();
+            return scope.FindName(name) ?? scope.Names.Values.OfType<FrameworkElement>().Except(closed).Select(e => Find(e, name)).FirstOrDefault(e => e != null);
         }
 
         private void Show(FrameworkElement scope, string indent)
