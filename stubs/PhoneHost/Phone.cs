@@ -108,7 +108,7 @@ namespace PhoneHost
             catch (Exception ex)
             {
                 App.OnUnhandledException(ex);
-                Console.WriteLine("[Unhandled exception] " + ex.Message);
+                Console.WriteLine("[Unhandled exception] " + ex.GetBaseException().Message);
             }
             return running;
         }

@@ -14,7 +14,7 @@ namespace ReceiptOrganizer.Tests
 
         public AppTests()
         {
-            DataTests.ClearStore();
+            Host.ClearStore();
         }
 
         private static ReceiptDetail[] Saved()

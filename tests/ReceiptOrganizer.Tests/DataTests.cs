@@ -1,5 +1,4 @@
 using System;
-using System.IO.IsolatedStorage;
 using System.Linq;
 using DataLibrary;
 using Xunit;
@@ -11,20 +10,9 @@ namespace ReceiptOrganizer.Tests
 {
     public class DataTests
     {
-        public static void ClearStore()
-        {
-            using (var store = IsolatedStorageFile.GetUserStoreForApplication())
-            {
-                foreach (string file in store.GetFileNames())
-                {
-                    store.DeleteFile(file);
-                }
-            }
-        }
-
         public DataTests()
         {
-            ClearStore();
+            Host.ClearStore();
         }
 
         [Fact]

@@ -27,6 +27,17 @@ namespace ReceiptOrganizer.Tests
             return output.ToString();
         }
 
+        public static void ClearStore()
+        {
+            using (var store = IsolatedStorageFile.GetUserStoreForApplication())
+            {
+                foreach (string file in store.GetFileNames())
+                {
+                    store.DeleteFile(file);
+                }
+            }
+        }
+
         public static byte[] Photo(int width, int height)
         {
             using (var bitmap = new SKBitmap(width, height))

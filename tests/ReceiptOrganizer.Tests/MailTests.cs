@@ -20,7 +20,7 @@ namespace ReceiptOrganizer.Tests
 
         public MailTests()
         {
-            DataTests.ClearStore();
+            Host.ClearStore();
             var probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
             int port = ((IPEndPoint)probe.LocalEndpoint).Port;
