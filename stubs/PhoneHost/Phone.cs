@@ -116,6 +116,7 @@ namespace PhoneHost
         private bool Run(string command, string rest)
         {
             string[] args = rest.Split(' ', 2);
+            string text = args.Length > 1 ? args[1] : "";
             switch (command)
             {
                 case "tap":
@@ -125,20 +126,20 @@ namespace PhoneHost
                     object box = Find(Page, args[0]);
                     if (box is AutoCompleteBox auto)
                     {
-                        auto.Text = args.Length > 1 ? args[1] : "";
+                        auto.Text = text;
                     }
                     else
                     {
-                        ((TextBox)box).Text = args.Length > 1 ? args[1] : "";
+                        ((TextBox)box).Text = text;
                     }
                     break;
                 case "date":
                     // The picker changes the date and keeps the time of day.
                     var picker = (DatePicker)Find(Page, args[0]);
-                    picker.Value = DateTime.ParseExact(args[1], "yyyy-MM-dd", CultureInfo.InvariantCulture) + (picker.Value ?? DateTime.Now).TimeOfDay;
+                    picker.Value = DateTime.ParseExact(text, "yyyy-MM-dd", CultureInfo.InvariantCulture) + (picker.Value ?? DateTime.Now).TimeOfDay;
                     break;
                 case "select":
-                    ((ListBox)Find(Page, args[0])).SelectedIndex = int.Parse(args[1]);
+                    ((ListBox)Find(Page, args[0])).SelectedIndex = int.Parse(text);
                     break;
                 case "gesture":
                 case "pinch":
