@@ -29,13 +29,11 @@ namespace System.Windows.Navigation
 
     public class NavigationFailedEventArgs : EventArgs
     {
-        public NavigationFailedEventArgs(Uri uri, Exception exception)
+        public NavigationFailedEventArgs(Exception exception)
         {
-            Uri = uri;
             Exception = exception;
         }
 
-        public Uri Uri { get; }
         public Exception Exception { get; }
         public bool Handled { get; set; }
     }
@@ -109,7 +107,7 @@ namespace Microsoft.Phone.Controls
             }
             catch (Exception ex)
             {
-                var failed = new NavigationFailedEventArgs(source, ex);
+                var failed = new NavigationFailedEventArgs(ex);
                 NavigationFailed?.Invoke(this, failed);
                 if (failed.Handled)
                 {
@@ -163,14 +161,6 @@ namespace Microsoft.Phone.Controls
 
     public class DateTimeValueChangedEventArgs : EventArgs
     {
-        public DateTimeValueChangedEventArgs(DateTime? oldDateTime, DateTime? newDateTime)
-        {
-            OldDateTime = oldDateTime;
-            NewDateTime = newDateTime;
-        }
-
-        public DateTime? OldDateTime { get; }
-        public DateTime? NewDateTime { get; }
     }
 
     public class DatePicker : Control
@@ -184,9 +174,8 @@ namespace Microsoft.Phone.Controls
             {
                 if (this.value != value)
                 {
-                    var e = new DateTimeValueChangedEventArgs(this.value, value);
                     this.value = value;
-                    ValueChanged?.Invoke(this, e);
+                    ValueChanged?.Invoke(this, new DateTimeValueChangedEventArgs());
                 }
             }
         }
@@ -336,13 +325,11 @@ namespace Microsoft.Phone.Tasks
     public class TaskEventArgs : EventArgs
     {
         public TaskResult TaskResult { get; set; }
-        public Exception Error { get; set; }
     }
 
     public class PhotoResult : TaskEventArgs
     {
         public Stream ChosenPhoto { get; internal set; }
-        public string OriginalFileName { get; internal set; }
     }
 
     public class EmailResult : TaskEventArgs
@@ -383,7 +370,7 @@ namespace Microsoft.Phone.Tasks
         internal static PhotoResult Photo(string path)
         {
             return path == null ? new PhotoResult { TaskResult = TaskResult.Cancel }
-                : new PhotoResult { TaskResult = TaskResult.OK, ChosenPhoto = new MemoryStream(File.ReadAllBytes(path)), OriginalFileName = path };
+                : new PhotoResult { TaskResult = TaskResult.OK, ChosenPhoto = new MemoryStream(File.ReadAllBytes(path)) };
         }
     }
 
@@ -397,7 +384,7 @@ namespace Microsoft.Phone.Tasks
         }
     }
 
-    public enum MarketplaceContentType { Applications = 1, Music = 2 }
+    public enum MarketplaceContentType { Applications = 1 }
 
     public sealed class MarketplaceDetailTask
     {

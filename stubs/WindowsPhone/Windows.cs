@@ -40,7 +40,6 @@ namespace System.Windows
         }
 
         public Exception ExceptionObject { get; }
-        public bool Handled { get; set; }
     }
 
     public class Application
