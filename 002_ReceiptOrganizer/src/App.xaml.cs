@@ -87,7 +87,8 @@ namespace ReceiptOrganizer
         /// <summary>
         /// Copies receipts from the old database only when it exists and the new one does not. Once
         /// the new database exists the copy never runs again, so later activations only check
-        /// existence. Only ReceiptDetails rows are copied.
+        /// existence. A copy that fails removes the new database, so the next launch copies again.
+        /// Only ReceiptDetails rows are copied.
         /// </summary>
         private void DoDataTransfer()
         {
@@ -111,10 +112,16 @@ namespace ReceiptOrganizer
                 }
                 
             }
+            catch
+            {
+                if (Current.DatabaseExists())
+                {
+                    Current.DeleteDatabase();
+                }
+            }
             finally
             {
-                // Both contexts are disposed even when creating or copying throws. The exception
-                // still propagates to the caller.
+                // Both contexts are disposed even when creating or copying throws.
                 Current.Dispose();
                 reloaded.Dispose();
             }

@@ -198,6 +198,7 @@ namespace ReceiptOrganizer
                 if (IsNewReceipt)
                 {
                     bool ValidFile = false;
+                    IsolatedStorageFileStream fileStreamImage = null;
                     try
                     {
                         // Every new receipt gets a Guid name. The thumbnail file uses the same
@@ -209,9 +210,11 @@ namespace ReceiptOrganizer
                         
 
                         //save receipt image
-                        IsolatedStorageFileStream fileStreamImage = isoStore.OpenFile(ImageName, System.IO.FileMode.Create);
+                        fileStreamImage = isoStore.OpenFile(ImageName, System.IO.FileMode.Create);
 
                         fileStreamImage.Write(this.bytes, 0, this.bytes.Length);
+                        // The write leaves the stream at its end; the image is decoded from the start.
+                        fileStreamImage.Seek(0, SeekOrigin.Begin);
 
                         BitmapImage fileImage = new BitmapImage();
                         fileImage.SetSource(fileStreamImage);
@@ -231,7 +234,15 @@ namespace ReceiptOrganizer
                     catch (Exception)
                     {
                         // When no photo was taken or picked, bytes is null and the write above
-                        // throws. That case lands here and gets its own message.
+                        // throws. That case lands here and gets its own message. The image file
+                        // begun above is removed, so ImageName names no file left empty or half
+                        // written.
+                        if (fileStreamImage != null)
+                        {
+                            fileStreamImage.Close();
+                            isoStore.DeleteFile(ImageName);
+                        }
+                        ImageName = null;
                         if (bytes == null)
                         { MessageBox.Show("Please take picture of receipt or pick from gallery before saving"); }
                         else
@@ -361,6 +372,8 @@ return p;
 
                 bytes = new byte[e.ChosenPhoto.Length];
                 e.ChosenPhoto.Read(bytes, 0, (int)e.ChosenPhoto.Length);
+                // The read above leaves the stream at its end; the preview decodes it from the start.
+                e.ChosenPhoto.Seek(0, SeekOrigin.Begin);
                 
                 
                 BitmapImage fileImage = new BitmapImage();
@@ -544,6 +557,8 @@ return p;
                 catch
                 {
                     MessageBox.Show("There was error in sending mail. Please try again");
+                    this.popupControl.Progressbar.Visibility = Visibility.Collapsed;
+                    ChangeState(true);
 
                 }
 

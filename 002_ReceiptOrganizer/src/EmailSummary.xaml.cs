@@ -82,8 +82,8 @@ namespace ReceiptOrganizer
                             // e.Error.
                             try
                             {
-                                // The page is disabled before the async call and re-enabled only
-                                // in the completed handler, so no second send can start meanwhile.
+                                // The page is disabled before the async call and re-enabled in
+                                // the completed handler, so no second send can start meanwhile.
                                 this.EmailProgress.Visibility = System.Windows.Visibility.Visible;
                                 this.IsEnabled = false;
                                 SClient.SendSummaryAsync(ToEmail.Text, Receiptd,
@@ -93,6 +93,8 @@ namespace ReceiptOrganizer
                             catch
                             {
                                 MessageBox.Show("There was error in sending email. please try again");
+                                this.EmailProgress.Visibility = System.Windows.Visibility.Collapsed;
+                                this.IsEnabled = true;
                             }
                         }
                         else

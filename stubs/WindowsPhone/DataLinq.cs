@@ -92,6 +92,12 @@ namespace System.Data.Linq
             }
         }
 
+        public void DeleteDatabase()
+        {
+            Dispose();
+            File.Delete(path);
+        }
+
         public void SubmitChanges()
         {
             foreach (ITable table in tables)

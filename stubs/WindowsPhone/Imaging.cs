@@ -22,10 +22,9 @@ namespace System.Windows.Media.Imaging
 
     public sealed class BitmapImage : BitmapSource
     {
-        /// <summary>Decodes the whole stream from its start, wherever it stands.</summary>
+        /// <summary>Decodes the stream from where it stands, as the phone does.</summary>
         public void SetSource(Stream streamSource)
         {
-            streamSource.Position = 0;
             Bitmap = SKBitmap.Decode(streamSource) ?? throw new InvalidOperationException("The stream holds no image.");
         }
     }

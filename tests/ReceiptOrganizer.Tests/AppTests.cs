@@ -42,6 +42,19 @@ namespace ReceiptOrganizer.Tests
         }
 
         [Fact]
+        public void AStartWhoseCopyFailsLeavesNoNewDatabaseBehind()
+        {
+            using (var store = IsolatedStorageFile.GetUserStoreForApplication())
+            using (var old = store.CreateFile("PrayersApp.sdf"))
+            {
+                old.Write(new byte[] { 1, 2, 3 });
+            }
+
+            Assert.Contains("[MainPage]", Host.Run("show\n"));
+            Assert.False(new ReceiptContext(ReceiptContext.DBConnectionString).DatabaseExists());
+        }
+
+        [Fact]
         public void SelectingAReceiptOpensItWithItsFields()
         {
             Host.Seed(ReceiptContext.DBConnectionString, new ReceiptDetail { StoreName = "Costco", Amount = "12.50", Category = "Grocery", ImageName = "a", TimeCreated = Day });
@@ -61,8 +74,9 @@ namespace ReceiptOrganizer.Tests
         {
             string photo = Host.PhotoFile();
 
-            string output = Host.Run("tap new\ntap btnFromGallery\n" + photo + "\ntype Amt 12.50\ntype Store Costco\ntap save\ntype Amt 13.00\ntap save\n");
+            string output = Host.Run("tap new\ntap btnFromGallery\n" + photo + "\nshow\ntype Amt 12.50\ntype Store Costco\ntap save\ntype Amt 13.00\ntap save\n");
 
+            Assert.Contains("myImage: Image image 300x400", output);
             Assert.Contains("[MessageBox] Receipt saved.", output);
             ReceiptDetail saved = Saved().Single();
             Assert.Equal(("13.00", "Costco", "Not Specified", DateTime.Today), (saved.Amount, saved.StoreName, saved.Category, saved.TimeCreated.Date));
@@ -107,11 +121,15 @@ namespace ReceiptOrganizer.Tests
         [Fact]
         public void WithNoPhotoNothingIsSavedOrShown()
         {
-            string output = Host.Run("tap new\ntap show receipt only\ntap btnFromGallery\n\ntap save\n");
+            string output = Host.Run("tap new\ntap btnFromGallery\n\ntap save\ntap show receipt only\n");
 
             Assert.Contains("[MessageBox] Please take picture of receipt or pick from gallery before saving", output);
             Assert.Contains("[MessageBox] No Image to display", output);
             Assert.Empty(Saved());
+            using (var store = IsolatedStorageFile.GetUserStoreForApplication())
+            {
+                Assert.Equal(new[] { "ReceiptOrganizer.sdf" }, store.GetFileNames());
+            }
         }
 
         [Fact]
