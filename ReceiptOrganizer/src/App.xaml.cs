@@ -92,38 +92,38 @@ namespace ReceiptOrganizer
         /// </summary>
         private void DoDataTransfer()
         {
-            ReceiptContext reloaded = new ReceiptContext(ReceiptContext.OldDBConnectionString);
-            ReceiptContext Current = new ReceiptContext(ReceiptContext.DBConnectionString);
+            ReceiptContext oldContext = new ReceiptContext(ReceiptContext.OldDBConnectionString);
+            ReceiptContext newContext = new ReceiptContext(ReceiptContext.DBConnectionString);
 
             try
             {
-                if (reloaded.DatabaseExists() && !Current.DatabaseExists())
+                if (oldContext.DatabaseExists() && !newContext.DatabaseExists())
                 {
-                    Current.CreateDatabase();
+                    newContext.CreateDatabase();
                     // Rows read through one context are inserted through the other, and all of
                     // them are saved by a single SubmitChanges.
-                    foreach(var r in reloaded.ReceiptDetails)
+                    foreach(var r in oldContext.ReceiptDetails)
                     {
-                        Current.ReceiptDetails.InsertOnSubmit(r);
+                        newContext.ReceiptDetails.InsertOnSubmit(r);
                     }
 
-                    Current.SubmitChanges();
+                    newContext.SubmitChanges();
 
                 }
                 
             }
             catch
             {
-                if (Current.DatabaseExists())
+                if (newContext.DatabaseExists())
                 {
-                    Current.DeleteDatabase();
+                    newContext.DeleteDatabase();
                 }
             }
             finally
             {
                 // Both contexts are disposed even when creating or copying throws.
-                Current.Dispose();
-                reloaded.Dispose();
+                newContext.Dispose();
+                oldContext.Dispose();
             }
         }
         // Code to execute when the application is deactivated (sent to background)
