@@ -46,8 +46,6 @@ namespace ReceiptOrganizer
 
         private void OnDragStarted(object sender, DragStartedGestureEventArgs e)
         {
-            var currentX = transform.CenterX;
-            var currentY = transform.CenterY;
         }
 
         private void OnDragDelta(object sender, DragDeltaGestureEventArgs e)

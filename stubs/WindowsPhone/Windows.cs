@@ -125,8 +125,6 @@ namespace System.Windows.Media
 
     public sealed class CompositeTransform : Transform
     {
-        public double CenterX { get; set; }
-        public double CenterY { get; set; }
         public double TranslateX { get; set; }
         public double TranslateY { get; set; }
         public double ScaleX { get; set; } = 1;
