@@ -11,7 +11,7 @@ using Xunit;
 
 namespace ReceiptOrganizer.Tests
 {
-    /// <summary>The jobs that mail, with the ReceiptService replacement running on this machine.</summary>
+    /// <summary>E-mailing a receipt and a summary, with the ReceiptService replacement running on this machine.</summary>
     public class MailTests : IDisposable
     {
         private const string Send = "tap email\ntype ToEmailAddress bob@example.com\ntap SendEmail\n";
